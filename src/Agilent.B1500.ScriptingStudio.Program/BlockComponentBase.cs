@@ -20,7 +20,7 @@ namespace Agilent.B1500.Scripting.Program {
 		}
 		protected BlockComponentBase( BlockComponentBase source ) : base( source ) { }
 
-		public override IProgramComponent GetNextComponentToScan() {
+		public override ProgramComponent GetNextComponentToScan() {
 			if ( FirstChild != null ) {
 				return FirstChild;
 			}

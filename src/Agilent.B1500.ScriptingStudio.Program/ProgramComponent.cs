@@ -254,7 +254,10 @@ namespace Agilent.B1500.Scripting.Program {
 			}
 		}
 
-		public virtual IProgramComponent GetNextComponentToScan() {
+		IProgramComponent IProgramComponent.GetNextComponentToScan() {
+			return GetNextComponentToScan();
+		}
+		public virtual ProgramComponent GetNextComponentToScan() {
 			if ( NextSibling != null ) {
 				return this.NextSibling;
 			}

@@ -1,5 +1,6 @@
 using System;
 using Agilent.B1500.Transport;
+using Agilent.B1500.InterOpModels;
 using Agilent.B1500.Scripting.Program.ServiceInterface;
 
 namespace Agilent.B1500.Scripting.Program

@@ -1,4 +1,5 @@
 using Agilent.B1500.Transport;
+using Agilent.B1500.InterOpModels;
 using Agilent.B1500.Scripting.Program.ServiceInterface;
 using Agilent.B1500.Library;
 

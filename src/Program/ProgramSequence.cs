@@ -34,7 +34,7 @@ namespace Agilent.B1500.Scripting.Program
 		private OnPreExecutionCallBack			preExecutionCallBack;
 		private OnPostExecutionCallBack			postExecutionCallBack;
 		private IdentifiableScriptObjectPool	builtinObjects;
-		private Agilent.B1500.Scripting.GetExternalScriptObjectPoolCallBack				getExternalScriptObjectPoolCallBack;
+		private Agilent.B1500.Scripting.Program.GetExternalScriptObjectPoolCallBack				getExternalScriptObjectPoolCallBack;
 		private bool									disposed;
 		private IProgramComponentProviderGroupSet		providerGroupSet;
 		private ProgramComponent		errorComponent;
@@ -626,7 +626,7 @@ namespace Agilent.B1500.Scripting.Program
 		//-------------------------------------------------------------------
 		// Members regarding ScriptObject
 		//-------------------------------------------------------------------
-		public void SetGetExternalScriptObjectPoolCallBack( Agilent.B1500.Scripting.GetExternalScriptObjectPoolCallBack callback )
+		public void SetGetExternalScriptObjectPoolCallBack( Agilent.B1500.Scripting.Program.GetExternalScriptObjectPoolCallBack callback )
 		{
 			getExternalScriptObjectPoolCallBack	=	callback;
 		}
