@@ -804,7 +804,7 @@ namespace Agilent.B1500.Scripting.Program
 			try
 			{
 				ir.Run( pool );
-				if( ir.Error() == true && errorComponent == null )
+				if( ir.Error() == true )
 					errorComponent	=	ir;
 			}
 			catch( PluginAbortedException exc )
