@@ -3,6 +3,9 @@ using Agilent.B1500.DataModels;
 using Agilent.B1500.Scripting.Program.ServiceInterface;
 using Xunit;
 
+// ProgramSequence keeps its clipboard in a static field: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Agilent.B1500.Scripting.Program.Tests
 {
 	/// <summary>

@@ -332,7 +332,7 @@ namespace Agilent.B1500.Scripting.Program {
 		}
 
 		public virtual ProgramComponent GetNextComponentToRun() {
-			if ( this.error == false ) {
+			if ( this.error == false || !this.IsExecutable() ) {
 				return getNextComponentToRun();
 			}
 			else {
