@@ -75,6 +75,9 @@ namespace Agilent.B1500.Scripting.Example
 			sequence.ProgramComponentProviderSets.Add(builtins);
 			PluginSocketProvider[] plugins = new PluginSocketProvider[] { new PluginSocketProvider(new MeasurePluginProvider()) };
 			sequence.ProgramComponentProviderGroupSet.Add(new DefaultProgramComponentProviderGroup(plugins, "Measurement", "Plugin"));
+			ProgramComponentProviderSet measurement = new ProgramComponentProviderSet("Measurement", "Plugin", 1);
+			measurement.Add(plugins[0]);
+			sequence.ProgramComponentProviderSets.Add(measurement);
 		}
 
 		private static string GetListingLine(IProgramComponent comp)

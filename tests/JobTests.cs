@@ -21,7 +21,7 @@ namespace Agilent.B1500.Scripting.Program.Tests
 		{
 			ProgramBuilder b = new ProgramBuilder();
 			string[] offered = ProgramBuilder.Names(((IProgramSequence)b.Sequence).GetProviderCandidates(b.Root));
-			Assert.Equal(new[] { "BLOCK", "IF", "LOOP", "FOR", "ASSIGN", "COMMENT", "ERROR", "END", "ON ERROR", "FINALLY" }, offered);
+			Assert.Equal(new[] { "MEASURE", "BLOCK", "IF", "LOOP", "FOR", "ASSIGN", "COMMENT", "ERROR", "END", "ON ERROR", "FINALLY" }, offered);
 
 			ForSubblock forLine = b.For(b.Root, "I", "1", "2", "1");
 			b.Add(forLine, "LOOP");
@@ -89,6 +89,7 @@ namespace Agilent.B1500.Scripting.Program.Tests
 			ProgramBuilder b = new ProgramBuilder();
 			b.Numeric("SUM", 0);
 			b.Numeric("N", 0);
+			b.Locals.Add(b.Locals.CreateStringVariableDefinition());
 			ProgramComponent last = b.Add(b.Root, "COMMENT");
 			ForSubblock forLine = b.For(last, "N", "1", "10", "1");
 			IfSubblock exitIf = b.If(forLine, "N > 3");
@@ -103,13 +104,14 @@ namespace Agilent.B1500.Scripting.Program.Tests
 			b.Assign(branch, "SUM", "-1");
 			ElseIfSubblock elseIf = (ElseIfSubblock)b.Add(branch, "ELSE IF");
 			elseIf.Expression = "SUM == 6 || SUM == 7";
-			b.Assign(elseIf, "SUM", "SUM + 1000");
+			b.Assign(b.Assign(elseIf, "SUM", "SUM + 1000"), "STR0", "\"abc\"");
 			b.Assign(b.Add(elseIf, "ELSE"), "SUM", "-2");
 			b.Assign(b.Add(ProgramBuilder.End(branch), "END"), "SUM", "0");
 
 			b.Run();
 			Assert.Equal(1006, b.Number("SUM"));
 			Assert.Equal(0, b.Number("N"));
+			Assert.Equal("\"abc\"", ProgramBuilder.Value(b.Sequence, "STR0").ToString());
 		}
 
 		[Fact]
@@ -198,24 +200,24 @@ namespace Agilent.B1500.Scripting.Program.Tests
 		}
 
 		[Fact]
-		public void ExportImport_RoundTripsAProgram()
+		public void ExportImport_RoundTripsTheSampleProgram()
 		{
-			ProgramBuilder b = new ProgramBuilder();
-			b.Numeric("X", 3);
-			b.Locals.Add(b.Locals.CreateStringVariableDefinition());
-			IfSubblock ifLine = b.If(b.Root, "X > 5");
-			b.Assign(b.Add(ifLine, "ELSE"), "X", "X * 2");
-			AssignLine zero = b.Assign(ProgramBuilder.End(ifLine), "X", "0");
-			zero.CommentOutOn = true;
-			b.Add(zero, "MEASURE");
-
+			ProgramSequence sample;
+			using (StreamReader reader = new StreamReader(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.xml")))
+			{
+				sample = (ProgramSequence)ModuleLibrary.Load(typeof(ProgramSequence), reader);
+			}
+			Example.Program.SetupProviders(sample);
 			ProgramSequence copy = new ProgramSequence();
 			Example.Program.SetupProviders(copy);
-			copy.Import(b.Sequence.Export());
-			Assert.Equal(b.Listing(), ProgramBuilder.Listing(copy));
+			copy.Import(sample.Export());
+			Assert.Equal(ProgramBuilder.Listing(sample), ProgramBuilder.Listing(copy));
+			Assert.Contains("  //SUM = 0", ProgramBuilder.Listing(copy));
+
 			((IProgramSequence)copy).Run();
-			Assert.Equal("7", ProgramBuilder.Value(copy, "X").ToString());
-			Assert.Equal("\"\"", ProgramBuilder.Value(copy, "STR0").ToString());
+			string[] values = Array.ConvertAll(new[] { "I", "SUM", "COUNT", "CAUGHT", "DONE", "STR0", "MOD0", "VECT0", "@ERROR" },
+				name => ProgramBuilder.Value(copy, name).ToString());
+			Assert.Equal(new[] { "4", "6", "4", "101", "1", "\"medium\"", "<channel>", "[0, 0.5, 1]", "101" }, values);
 		}
 
 		[Fact]

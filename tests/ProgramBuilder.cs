@@ -69,10 +69,6 @@ namespace Agilent.B1500.Scripting.Program.Tests
 					}
 				}
 			}
-			if (provider == null)
-			{
-				provider = Sequence.ProgramComponentProviderGroupSet.GetProgramComponentProvider("Plugin:" + name);
-			}
 			IProgramComponent comp = provider.CreateProgramComponent();
 			Sequence.InitializeComponent(comp);
 			Sequence.ClearComponentSelection();
