@@ -118,32 +118,11 @@ namespace Agilent.B1500.Library
 	[AttributeUsage(AttributeTargets.Class)]
 	public class FunctionModuleAttribute : Attribute
 	{
-		private readonly Type codeModuleType;
-		private readonly Type dataModuleType;
-		private readonly Type privateProfileType;
 		private bool modificationControl;
 
 		public FunctionModuleAttribute(Type codeModuleType, Type dataModuleType, Type privateProfileType)
 		{
-			this.codeModuleType = codeModuleType;
-			this.dataModuleType = dataModuleType;
-			this.privateProfileType = privateProfileType;
 			this.modificationControl = true;
-		}
-
-		public Type CodeModuleType
-		{
-			get { return codeModuleType; }
-		}
-
-		public Type DataModuleType
-		{
-			get { return dataModuleType; }
-		}
-
-		public Type PrivateProfileType
-		{
-			get { return privateProfileType; }
 		}
 
 		public bool ModificationControl

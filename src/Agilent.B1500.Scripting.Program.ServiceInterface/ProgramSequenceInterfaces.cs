@@ -44,7 +44,6 @@ namespace Agilent.B1500.Scripting.Program.ServiceInterface
 	public interface IProgramComponentProvider
 	{
 		string Name { get; }
-		RasterImageBearer Icon { get; }
 		IProgramComponent CreateProgramComponent();
 	}
 
