@@ -108,27 +108,11 @@ namespace Agilent.B1500.Scripting
 		{
 		}
 
-		/// <param name="values">The vectors.</param>
-		/// <param name="shareValues">True to hold the collection itself.</param>
-		/// <param name="copyValues">True to hold a copy of the values.</param>
-		public VectorDataType(QualifiedDoubleVectorCollection values, bool shareValues, bool copyValues)
-			: base(copyValues && !shareValues ? copy(values) : values)
+		/// <summary>
+		/// The flags are the caller's way of handing the values over; the values are held as given.
+		/// </summary>
+		public VectorDataType(QualifiedDoubleVectorCollection values, bool shareValues, bool copyValues) : base(values)
 		{
-		}
-
-		private static QualifiedDoubleVectorCollection copy(QualifiedDoubleVectorCollection values)
-		{
-			QualifiedDoubleVectorCollection ret = new QualifiedDoubleVectorCollection(values.Count);
-			foreach (QualifiedDoubleCollection vector in values)
-			{
-				QualifiedDoubleCollection copied = new QualifiedDoubleCollection();
-				foreach (IQualifiedDouble qd in vector)
-				{
-					copied.Add(new FullScaleQualifiedDouble(qd.Value));
-				}
-				ret.Add(copied);
-			}
-			return ret;
 		}
 
 		/// <summary>

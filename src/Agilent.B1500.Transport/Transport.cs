@@ -11,24 +11,17 @@ namespace Agilent.B1500.Transport
 	public class Parameter
 	{
 		private readonly string name;
-		private readonly int index;
 		private readonly object val;
 
-		public Parameter(string name, int index, object val)
+		public Parameter(string name, object val)
 		{
 			this.name = name;
-			this.index = index;
 			this.val = val;
 		}
 
 		public string Name
 		{
 			get { return name; }
-		}
-
-		public int Index
-		{
-			get { return index; }
 		}
 
 		public void GetValue(ref string value)
@@ -57,12 +50,12 @@ namespace Agilent.B1500.Transport
 
 		public void AddProperty(string name, int index, string value)
 		{
-			properties.Add(new Parameter(name, index, value));
+			properties.Add(new Parameter(name, value));
 		}
 
 		public void AddProperty(string name, int index, double value)
 		{
-			properties.Add(new Parameter(name, index, value));
+			properties.Add(new Parameter(name, value));
 		}
 	}
 
