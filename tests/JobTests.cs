@@ -197,6 +197,11 @@ namespace Agilent.B1500.Scripting.Program.Tests
 			b.Sequence.UncommentSelectedComponent();
 			b.RunAndAssert("X", 3);
 			Assert.Equal("  X = X + 1", b.Listing()[2]);
+
+			// disposing a sequence discards the clipboard for every sequence
+			b.Sequence.CopySelectedComponent();
+			b.Sequence.Dispose();
+			Assert.True(new ProgramBuilder().Sequence.IsClipBoardEmpty());
 		}
 
 		[Fact]

@@ -982,6 +982,7 @@ namespace Agilent.B1500.Scripting.Program
 					if( clippedComponent != null )
 					{
 						DiscardComponentList( clippedComponent );
+						clippedComponent	=	null;
 					}
 				}				
 				base.Dispose( disposing );
