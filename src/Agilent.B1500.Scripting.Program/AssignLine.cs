@@ -66,7 +66,7 @@ namespace Agilent.B1500.Scripting.Program {
 			ExpressionParser expp = new ExpressionParser();
 
 			//evaluationTypeの問い合わせで親スコープから未定義シンボルの例外が起こるかも。
-			Expression exp = expp.Parse( this.expression, (IIdentifiableScriptObjectPool)pool );
+			Expression exp = expp.Parse( this.expression, pool );
 
 			try{
 				var.TryAssign( exp.GetTypedEvaluationType() );

@@ -28,7 +28,7 @@ namespace Agilent.B1500.Scripting.Program {
 		}
 
 		public ProgramComponent GetNextComponentToScanAfterBlockScan() {
-			return (ProgramComponent)base.GetNextComponentToScan();
+			return base.GetNextComponentToScan();
 		}
 
 

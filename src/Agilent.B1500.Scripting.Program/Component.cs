@@ -45,7 +45,7 @@ namespace Agilent.B1500.Scripting.Program
 		public override LineInfo[] GetLineInfo()
 		{
 			LineInfo[] lines = new LineInfo[1];
-			lines[0] = new LineInfo(ProgramComponentStatements.EndLoopStatement, GetIndentToDisplay(), IsBreakPointVisible(), IsCommentOut());;
+			lines[0] = new LineInfo(ProgramComponentStatements.EndLoopStatement, GetIndentToDisplay(), IsBreakPointVisible(), IsCommentOut());
 			return lines;
 		}
 		#endregion

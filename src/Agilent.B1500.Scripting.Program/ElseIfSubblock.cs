@@ -96,7 +96,7 @@ namespace Agilent.B1500.Scripting.Program
 			{
 				throw new AssignTypeMismatchException();
 			}
-			IQualifiedDouble element = (IQualifiedDouble)((ScriptDataType)numericValue).Obj;
+			IQualifiedDouble element = (IQualifiedDouble)numericValue.Obj;
 			if (numericValue.Valid && !Double.IsNaN(element.Value))
 			{
 				condition = numericValue.LogicalValue;

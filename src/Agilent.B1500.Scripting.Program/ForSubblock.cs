@@ -250,9 +250,8 @@ namespace Agilent.B1500.Scripting.Program
 		private ScriptDataType getTypedEvaluationValue(string target, IdentifiableScriptObjectPool pool)
 		{
 			ExpressionParser parser = new ExpressionParser();
-			Expression exp = parser.Parse(target, (IIdentifiableScriptObjectPool)pool);
-			ScriptDataType evalres = exp.DoTypedEvaluation();
-			return evalres;
+			Expression exp = parser.Parse(target, pool);
+			return exp.DoTypedEvaluation();
 		}
 
 		/// <summary>

@@ -121,7 +121,7 @@ namespace Agilent.B1500.Scripting.Program
 		protected override void run(IdentifiableScriptObjectPool  pool)
 		{
 			ExpressionParser parser = new ExpressionParser();
-			Expression exp = parser.Parse(this.expression, (IIdentifiableScriptObjectPool)pool);
+			Expression exp = parser.Parse(this.expression, pool);
 			NumericType evalres =  exp.DoTypedEvaluation() as NumericType;
 			if(evalres == null)
 			{

@@ -249,7 +249,7 @@ namespace Agilent.B1500.Scripting.Program
 		public INumericVariableDefinition  CreateNumericVariableDefinition()
 		{
 			CheckNameUniquenessCallBack dlg = new CheckNameUniquenessCallBack(this.checkNameUniquenessInLocalScope);
-			return (INumericVariableDefinition) new NumericVariableDefinition(dlg, dlg);
+			return new NumericVariableDefinition(dlg, dlg);
 		}
 		
 		/// <summary>
@@ -259,7 +259,7 @@ namespace Agilent.B1500.Scripting.Program
 		public IStringVariableDefinition  CreateStringVariableDefinition()
 		{
 			CheckNameUniquenessCallBack dlg = new CheckNameUniquenessCallBack(this.checkNameUniquenessInLocalScope);
-			return (IStringVariableDefinition) new StringVariableDefinition(dlg, dlg);
+			return new StringVariableDefinition(dlg, dlg);
 		}
 		/// <summary>
 		/// Create a definition object for ChannelVariable.
@@ -268,7 +268,7 @@ namespace Agilent.B1500.Scripting.Program
 		public IChannelVariableDefinition  CreateChannelVariableDefinition()
 		{
 			CheckNameUniquenessCallBack dlg = new CheckNameUniquenessCallBack(this.checkNameUniquenessInLocalScope);
-			return (IChannelVariableDefinition) new ChannelVariableDefinition(dlg, dlg);
+			return new ChannelVariableDefinition(dlg, dlg);
 		}
 		/// <summary>
 		/// Create a definition object for VectorDataVariable.
@@ -277,7 +277,7 @@ namespace Agilent.B1500.Scripting.Program
 		public IVectorDataVariableDefinition  CreateVectorDataVariableDefinition()
 		{
 			CheckNameUniquenessCallBack dlg = new CheckNameUniquenessCallBack(this.checkNameUniquenessInLocalScope);
-			return (IVectorDataVariableDefinition) new VectorDataVariableDefinition(dlg, dlg);
+			return new VectorDataVariableDefinition(dlg, dlg);
 		}
 		#endregion //Factory method
 		#region collection manipulation

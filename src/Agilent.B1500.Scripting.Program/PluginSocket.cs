@@ -20,7 +20,7 @@ namespace Agilent.B1500.Scripting.Program
 		public PluginSocket(IPluginExecutable initPlugin)
 			:this()
 		{ 
-			this.binding = new ModuleBinding((IFunctionModule)initPlugin);
+			this.binding = new ModuleBinding(initPlugin);
 		}
 
 		protected PluginSocket(PluginSocket source)

@@ -610,7 +610,7 @@ namespace Agilent.B1500.Scripting.Program
 			{
 				if( setCand.Equals( builtinProgramComponentProviderSet ) )
 				{
-					ProgramComponentProviderSet		newSet	=	atComp.BuildProviderCandidates( setCand as ProgramComponentProviderSet );
+					ProgramComponentProviderSet		newSet	=	atComp.BuildProviderCandidates( setCand );
 					// found the builtin set in the set collection
 					if( newSet != null )
 					{

@@ -15,7 +15,7 @@ namespace Agilent.B1500.Scripting.Program
     {
         private string val;                    // 文字列領域の初期値
 
-        public StringVariableDefinition() : this((CheckNameUniquenessCallBack)null, (CheckNameUniquenessCallBack)null)
+        public StringVariableDefinition() : this(null, null)
         {
         }
 

@@ -149,7 +149,7 @@ namespace Agilent.B1500.Scripting.Program
 
         public override bool IsProgramComponentProvider(IProgramComponent component)
         {
-            return (component as TryBlock) is TryBlock;
+            return component is TryBlock;
         }
 
         static readonly System.Drawing.Image icon = new System.Drawing.Bitmap(typeof(TryBlockProvider), "TryBlock.bmp");

@@ -23,7 +23,7 @@ namespace Agilent.B1500.Scripting.Program
         private FullScaleQualifiedDouble fromStepFromValue;
         private FullScaleQualifiedDouble fromStepStepValue;
 
-        public VectorDataVariableDefinition() : this((CheckNameUniquenessCallBack)null, (CheckNameUniquenessCallBack)null)
+        public VectorDataVariableDefinition() : this(null, null)
         {
             this.count = new IntegralQualifiedDouble(1);
             this.type = InitialValueType.FromTo;
