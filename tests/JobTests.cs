@@ -180,7 +180,7 @@ namespace Agilent.B1500.Scripting.Program.Tests
 			Assert.Equal(4, b.Sequence.SelectedComponentCount);
 			Assert.True(b.Sequence.IsSelectedComponentRemovable());
 			b.Sequence.CopySelectedComponent();
-			b.Sequence.ComponentSelectionMode = ComponentSelectionMode.ontWise;
+			b.Sequence.ComponentSelectionMode = ComponentSelectionMode.ComponentWise;
 			b.Sequence.SelectComponent(tail);
 			b.Sequence.PasteComponent(false);
 			Assert.Equal(new[] { "Local Variables Definition", "BLOCK", "  IF X < 5", "    X = X + 1", "  END IF", "  X = X * 2",

@@ -52,7 +52,7 @@ namespace Agilent.B1500.Scripting.Program.ServiceInterface
 	public enum ComponentSelectionMode
 	{
 		/// <summary>One component at a time.</summary>
-		ontWise = 0,
+		ComponentWise = 0,
 		/// <summary>A run of sibling components with their blocks.</summary>
 		BlockWise = 1
 	}

@@ -42,12 +42,12 @@ namespace Agilent.B1500.Scripting.Program
 		public override LineInfo[] GetLineInfo()
 		{
 			LineInfo[] lineInfo;
-			ForSubblock c = (ForSubblock)this.PrevSibling;
+			ForSubblock forSub = (ForSubblock)this.PrevSibling;
 
 			lineInfo = new LineInfo[1];
 			string info = string.Format(
 				ProgramComponentStatements.NextStatement,
-				c.Variable);
+				forSub.Variable);
 			lineInfo[0] = new LineInfo(info,
 				GetIndentToDisplay(),
 				IsBreakPointVisible(),

@@ -57,19 +57,19 @@ namespace Agilent.B1500.Scripting.Program
 
 		protected override void run(IdentifiableScriptObjectPool pool)
 		{
-			TrySubblock s = findTrySubblock();
+			TrySubblock trySub = findTrySubblock();
 
-			if(s.BlockStatus == BlockStatus.ErrorPropagating)
+			if(trySub.BlockStatus == BlockStatus.ErrorPropagating)
 			{
-				s.BlockStatus = BlockStatus.ErrorHandled;
+				trySub.BlockStatus = BlockStatus.ErrorHandled;
 			}
 		}
 
 		protected override ProgramComponent getNextComponentToRun()
 		{
-			TrySubblock s = findTrySubblock();
+			TrySubblock trySub = findTrySubblock();
 
-			if(s.BlockStatus == BlockStatus.ErrorHandled && this.FirstChild != null)
+			if(trySub.BlockStatus == BlockStatus.ErrorHandled && this.FirstChild != null)
 			{
 				if(this.FirstChild.IsExecutable())
 				{

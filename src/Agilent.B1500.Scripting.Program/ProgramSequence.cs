@@ -53,7 +53,7 @@ namespace Agilent.B1500.Scripting.Program
 			programComponentProviderSets		=	new ProgramComponentProviderSetCollection();
 			builtinProgramComponentProviderSet	=	null;
 			setBuiltins();					
-			componentSelectionMode		=	ComponentSelectionMode.ontWise;
+			componentSelectionMode		=	ComponentSelectionMode.ComponentWise;
 			disposed					=	false;
 			providerGroupSet			=	new ProgramComponentProviderGroupSet();
 			errorComponent				=	null;
@@ -121,7 +121,7 @@ namespace Agilent.B1500.Scripting.Program
 		
 		public void			InsertComponent( IProgramComponent component )
 		{
-			if( componentSelectionMode != ComponentSelectionMode.ontWise
+			if( componentSelectionMode != ComponentSelectionMode.ComponentWise
 					|| SelectedComponent == null )
 				throw new InvalidOperationException( "cannot insert specified component in this status" );
 			
@@ -190,7 +190,7 @@ namespace Agilent.B1500.Scripting.Program
 				return false;
 			
 			// for one line selection mode
-			if( componentSelectionMode == ComponentSelectionMode.ontWise )
+			if( componentSelectionMode == ComponentSelectionMode.ComponentWise )
 			{
 				if( SelectedComponent is LineComponent )
 					return true;
@@ -229,7 +229,7 @@ namespace Agilent.B1500.Scripting.Program
 				return false;
 			
 			// for one line selection mode
-			if( componentSelectionMode == ComponentSelectionMode.ontWise )
+			if( componentSelectionMode == ComponentSelectionMode.ComponentWise )
 			{
 				if( SelectedComponent is LineComponent )
 					return true;
@@ -285,7 +285,7 @@ namespace Agilent.B1500.Scripting.Program
 		{
 			ProgramComponent		comp	=	component as ProgramComponent;
 			bool		choosenFlag	=	comp.IsSelected();
-			if( componentSelectionMode == ComponentSelectionMode.ontWise )
+			if( componentSelectionMode == ComponentSelectionMode.ComponentWise )
 			{
 				// simple 'selected/unselected' wise opearation
 				if( choosenFlag == true )
@@ -474,7 +474,7 @@ namespace Agilent.B1500.Scripting.Program
 		
 		public void PasteComponent( bool force )
 		{
-			if( componentSelectionMode != ComponentSelectionMode.ontWise
+			if( componentSelectionMode != ComponentSelectionMode.ComponentWise
 					|| SelectedComponent == null )
 				throw new InvalidOperationException( "cannot paste component in this status" );
 

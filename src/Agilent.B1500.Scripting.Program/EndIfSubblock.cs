@@ -82,7 +82,7 @@ namespace Agilent.B1500.Scripting.Program
 		}
 
 		/// <summary>
-		/// Delegates to the parent ProgramCompConstructor always.
+		/// Delegates to the parent component always.
 		/// </summary>
 		/// <returns>The updated list.</returns>
 		public override ProgramComponentProviderSet BuildProviderCandidates(ProgramComponentProviderSet builtins)
