@@ -42,6 +42,12 @@ namespace Agilent.B1500.Scripting.Program.Tests
 			Assert.True(info.BreakPointVisible);
 			Assert.True(info.CommentOut);
 			Assert.False(b.Root.GetLineInfo()[0].BreakPointVisible);
+
+			ProgramComponent block = b.Block(b.Root)[0];
+			b.Sequence.ComponentSelectionMode = ComponentSelectionMode.BlockWise;
+			b.Sequence.SelectComponent(block);
+			b.Sequence.CommentOutSelectedComponent();
+			Assert.True(ProgramBuilder.End(block).GetLineInfo()[0].CommentOut);
 		}
 
 		[Fact]
@@ -202,6 +208,11 @@ namespace Agilent.B1500.Scripting.Program.Tests
 			b.Sequence.CopySelectedComponent();
 			b.Sequence.Dispose();
 			Assert.True(new ProgramBuilder().Sequence.IsClipBoardEmpty());
+			ProgramBuilder other = new ProgramBuilder();
+			other.Sequence.SelectComponent(other.Assign(other.Root, "X", "1"));
+			other.Sequence.CopySelectedComponent();
+			b.Sequence.Dispose();
+			Assert.False(other.Sequence.IsClipBoardEmpty());
 		}
 
 		[Fact]

@@ -166,7 +166,7 @@ namespace Agilent.B1500.Scripting.Program
 		public override LineInfo[] GetLineInfo()
 		{
 			LineInfo[] lines = new LineInfo[1];
-			lines[0] = new LineInfo(ProgramComponentStatements.EndTryStatement, GetIndentToDisplay(), IsBreakPointVisible());
+			lines[0] = new LineInfo(ProgramComponentStatements.EndTryStatement, GetIndentToDisplay(), IsBreakPointVisible(), IsCommentOut());
 			return lines;
 		}
 		#endregion

@@ -986,6 +986,7 @@ namespace Agilent.B1500.Scripting.Program
 					}
 				}				
 				base.Dispose( disposing );
+				disposed	=	true;
 			}
 		}
 
